@@ -6,7 +6,7 @@ namespace AzMailerInstaller.Classes
     {
 
         /// <summary>
-        /// Static and shared across the process; nothing here assigns it.
+        /// Static and shared across the process; App's Startup assigns it the process arguments.
         /// </summary>
         public static string[] args;
 
