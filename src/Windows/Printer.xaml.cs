@@ -152,7 +152,9 @@ namespace AzMailerInstaller.Windows
             }
             else if (input.ToLower().StartsWith("delete-printerport"))
             {
-
+                UpdateStatus("DeletePrinterPort start");
+                bool DeletePrinterPortR = await Task.Run(() => DeletePrinterPort(input));
+                UpdateStatus("DeletePrinterPort: " + DeletePrinterPortR);
             }
 
             else if (input.ToLower().StartsWith("add-printer"))
@@ -844,6 +846,55 @@ namespace AzMailerInstaller.Windows
             }
 
 
+        }
+
+        /// <summary>
+        /// Arguments are 'portName' 'monitor'. Deletes the port key that AddPrinterPort writes under
+        /// the monitor key; the spooler restart at the end of the run drops the port.
+        /// </summary>
+        private static bool DeletePrinterPort(string input)
+        {
+            try
+            {
+                Console.WriteLine(input);
+
+                string pattern = @"'([^']*)'";
+                var matches = Regex.Matches(input, pattern);
+                if (matches.Count < 2)
+                {
+                    Console.WriteLine("Invalid parameters: matches.Count < 2");
+                    return false;
+                }
+
+                string portName = matches[0].Groups[1].Value;
+                string monitor = matches[1].Groups[1].Value;
+                // A blank port name would name the monitor key itself.
+                if (portName.Trim().Length == 0)
+                {
+                    Console.WriteLine("portName.Trim().Length == 0");
+                    return false;
+                }
+
+                string key = $@"SYSTEM\CurrentControlSet\Control\Print\Monitors\{monitor}";
+                using (RegistryKey monitorKey = Registry.LocalMachine.OpenSubKey(key, true))
+                using (RegistryKey portKey = monitorKey?.OpenSubKey(portName))
+                {
+                    if (portKey == null)
+                    {
+                        Console.WriteLine($"Port key '{key}\\{portName}' does not exist.");
+                        return false;
+                    }
+                    monitorKey.DeleteSubKeyTree(portName);
+                    Console.WriteLine($"Deleted registry key: {key}\\{portName}");
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+
+                return false;
+            }
         }
 
         /// <summary>
