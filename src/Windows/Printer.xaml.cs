@@ -384,8 +384,9 @@ namespace AzMailerInstaller.Windows
 
                 // A null server name means the local machine; level 2 matches MONITOR_INFO_2.
                 bool success = AddMonitor(null, 2, pMonitorInfo);
-                // If AddMonitor threw, this free would be skipped, because it is not in a finally
-                // block.
+                // If AddMonitor threw, these frees would be skipped, because they are not in a
+                // finally block.
+                Marshal.DestroyStructure<MONITOR_INFO_2>(pMonitorInfo);
                 Marshal.FreeHGlobal(pMonitorInfo);
 
                 if (success)
@@ -407,27 +408,28 @@ namespace AzMailerInstaller.Windows
 
 
         /// <summary>
-        /// Stops the Spooler unless it is already stopped or stopping, then starts it. Start on a
-        /// service that is still stop-pending throws InvalidOperationException, which is caught and
-        /// returned as false. The WaitForStatus calls have no timeout and can block indefinitely.
+        /// Stops the Spooler unless it is already stopped or stopping, waits until it has stopped,
+        /// then starts it. Each wait gives up after 30 seconds, and a timeout returns false like the
+        /// other failures.
         /// </summary>
         public bool RestartSpoller()
         {
             try
             {
                 // สร้าง ServiceController object สำหรับ Spooler
-                ServiceController sc = new ServiceController("Spooler");
+                using ServiceController sc = new ServiceController("Spooler");
+                TimeSpan timeout = TimeSpan.FromSeconds(30);
 
                 // ตรวจสอบสถานะของ service ถ้าไม่ใช่ Stopped ให้ Stop
                 if (sc.Status != ServiceControllerStatus.Stopped && sc.Status != ServiceControllerStatus.StopPending)
                 {
                     sc.Stop();
-                    sc.WaitForStatus(ServiceControllerStatus.Stopped);
                 }
+                sc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
                 // สั่ง Start service
                 sc.Start();
-                sc.WaitForStatus(ServiceControllerStatus.Running);
+                sc.WaitForStatus(ServiceControllerStatus.Running, timeout);
 
 
                 return true;
@@ -443,12 +445,17 @@ namespace AzMailerInstaller.Windows
 
                 return false;
             }
+            catch (System.ServiceProcess.TimeoutException ex)
+            {
+                Console.WriteLine(ex);
+                return false;
+            }
         }
 
         /// <summary>
         /// Removes the printer by the first quoted value. On success it also deletes the
-        /// Print\Monitors subkey with that same name. It returns false when that key is absent,
-        /// even though the printer itself was removed.
+        /// Print\Monitors subkey with that same name, when there is one; the removed printer
+        /// alone counts as success.
         /// </summary>
         public static bool DeletePrinter(string input)
         {
@@ -506,7 +513,7 @@ namespace AzMailerInstaller.Windows
                                         else
                                         {
                                             Console.WriteLine($"Printer key '{printerName}' does not exist.");
-                                            return false;
+                                            return true;
                                         }
                                     }
                                 }
@@ -815,6 +822,7 @@ namespace AzMailerInstaller.Windows
                 // under it, and the spooler reads it when it restarts.
                 key = Registry.LocalMachine.CreateSubKey($@"SYSTEM\CurrentControlSet\Control\Print\Monitors\{monitor}");
                 key.SetValue(@"Driver", dllDriver, RegistryValueKind.String);
+                key.Dispose();
 
                 // An empty port name makes this the monitor key itself, so the port values are
                 // written onto it.
@@ -833,6 +841,7 @@ namespace AzMailerInstaller.Windows
                 key.SetValue(@"WaitTermination", 0, RegistryValueKind.DWord);
                 key.SetValue(@"WaitTimeout", 0, RegistryValueKind.DWord);
                 key.SetValue(@"AzMailer", 1, RegistryValueKind.DWord);
+                key.Dispose();
 
 
                 Console.WriteLine($"Monitor {printerName} added successfully.");
