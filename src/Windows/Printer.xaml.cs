@@ -194,15 +194,15 @@ namespace AzMailerInstaller.Windows
                 var matches = Regex.Matches(input, pattern);
                 if (matches.Count >= 2)
                 {
-                    string printerName = matches[0].Groups[1].Value;
+                    string model = matches[0].Groups[1].Value;
                     string infPath = matches[1].Groups[1].Value;
 
 
-                    if (File.Exists(infPath) && printerName.Trim().Length > 0)
+                    if (File.Exists(infPath) && model.Trim().Length > 0)
                     {
                         // Double quotes are stripped from both values so they cannot end the
                         // quoted printui arguments early.
-                        string arguments = $"printui.dll,PrintUIEntry /ia /f \"{infPath.Replace("\"", "")}\" /m \"{printerName.Replace("\"", "")}\"";
+                        string arguments = $"printui.dll,PrintUIEntry /ia /f \"{infPath.Replace("\"", "")}\" /m \"{model.Replace("\"", "")}\"";
                         ProcessStartInfo startInfo = new ProcessStartInfo
                         {
                             FileName = "rundll32.exe",
@@ -239,7 +239,7 @@ namespace AzMailerInstaller.Windows
                     }
                     else
                     {
-                        Console.WriteLine($"Invalid parameters: {printerName} , {infPath}");
+                        Console.WriteLine($"Invalid parameters: {model} , {infPath}");
                         return false;
                     }
 
@@ -719,13 +719,12 @@ namespace AzMailerInstaller.Windows
                 {
                     if (matches[0] != null && matches[0].Groups[1] != null && matches[0].Groups[1].Value != null)
                     {
-                        string DllPath = matches[0].Groups[1].Value;
-                        if (DllPath.Trim().Length > 0)
+                        string monitorName = matches[0].Groups[1].Value;
+                        if (monitorName.Trim().Length > 0)
                         {
-                            // The first quoted value is passed as the monitor name despite the
-                            // variable name. Null server and environment target the local
-                            // machine's default environment.
-                            return DeleteMonitor(null, null, DllPath);
+                            // Null server and environment target the local machine's default
+                            // environment.
+                            return DeleteMonitor(null, null, monitorName);
                         }
                         else
                         {
@@ -770,9 +769,9 @@ namespace AzMailerInstaller.Windows
 
                 string pattern = @"'([^']*)'";
                 var matches = Regex.Matches(input, pattern);
-                string printerName = "";
+                string portName = "";
                 string monitor = "AzMailer";
-                string targetFilePath = "file%.pdf";
+                string filePattern = "file%.pdf";
                 string dllDriver = "mfilemon.dll";
                 string OutputPath = "";
                 int Overwrite = 0;
@@ -784,7 +783,7 @@ namespace AzMailerInstaller.Windows
                 {
                     if (matches[0] != null)
                     {
-                        printerName = matches[0].Groups[1].Value;
+                        portName = matches[0].Groups[1].Value;
                     }
                     if (matches[1] != null)
                     {
@@ -792,7 +791,7 @@ namespace AzMailerInstaller.Windows
                     }
                     if (matches.Count > 2)
                     {
-                        targetFilePath = matches[2].Groups[1].Value;
+                        filePattern = matches[2].Groups[1].Value;
 
                     }
                     if (matches.Count > 3)
@@ -826,10 +825,10 @@ namespace AzMailerInstaller.Windows
 
                 // An empty port name makes this the monitor key itself, so the port values are
                 // written onto it.
-                key = Registry.LocalMachine.CreateSubKey($@"SYSTEM\CurrentControlSet\Control\Print\Monitors\{monitor}\" + printerName);
+                key = Registry.LocalMachine.CreateSubKey($@"SYSTEM\CurrentControlSet\Control\Print\Monitors\{monitor}\" + portName);
                 key.SetValue(@"Domain", ".", RegistryValueKind.String);
                 key.SetValue(@"ExecPath", "", RegistryValueKind.String);
-                key.SetValue(@"FilePattern", targetFilePath, RegistryValueKind.String);
+                key.SetValue(@"FilePattern", filePattern, RegistryValueKind.String);
                 key.SetValue(@"HideProcess", 0, RegistryValueKind.DWord);
                 key.SetValue(@"OutputPath", OutputPath, RegistryValueKind.String);
                 key.SetValue(@"Overwrite", Overwrite, RegistryValueKind.DWord);
@@ -844,7 +843,7 @@ namespace AzMailerInstaller.Windows
                 key.Dispose();
 
 
-                Console.WriteLine($"Monitor {printerName} added successfully.");
+                Console.WriteLine($"Monitor {portName} added successfully.");
                 return true;
             }
             catch (Exception ex)
