@@ -96,8 +96,8 @@ namespace AzMailerInstaller.Windows
                 }
                 // The name has one-second resolution, so two runs in the same second target the
                 // same file and the later write replaces the earlier one.
-                string logFileName0 = DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_log.txt";
-                string logFilePath = System.IO.Path.Combine(logFolder, logFileName0);
+                string logFileName = DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_log.txt";
+                string logFilePath = System.IO.Path.Combine(logFolder, logFileName);
 
 
                 
@@ -279,26 +279,26 @@ namespace AzMailerInstaller.Windows
                 }
 
                 string MonitorName = matches[0].Groups[1].Value;
-                string dllPath0 = matches[1].Groups[1].Value;
-                string dllPath10 = matches[2].Groups[1].Value;
+                string mfilemonSourcePath = matches[1].Groups[1].Value;
+                string mfilemonUISourcePath = matches[2].Groups[1].Value;
 
 
                 // Path to the target directory
                 string systemRoot = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
-                string destinationPath0 = Path.Combine(systemRoot, @"System32\mfilemon.dll");
-                string destinationPath1 = Path.Combine(systemRoot, @"System32\mfilemonUI.dll");
+                string mfilemonDestinationPath = Path.Combine(systemRoot, @"System32\mfilemon.dll");
+                string mfilemonUIDestinationPath = Path.Combine(systemRoot, @"System32\mfilemonUI.dll");
 
 
-                if (!File.Exists(destinationPath0))
+                if (!File.Exists(mfilemonDestinationPath))
                 {
                     // The bool result is ignored, so a failed copy still goes on to AddMonitor,
                     // which then reports the failure.
-                    EnsureDllExists(destinationPath0, dllPath0, "mfilemon.dll");
+                    EnsureDllExists(mfilemonDestinationPath, mfilemonSourcePath, "mfilemon.dll");
                 }
 
-                if (!File.Exists(destinationPath1))
+                if (!File.Exists(mfilemonUIDestinationPath))
                 {
-                    EnsureDllExists(destinationPath1, dllPath10, "mfilemonUI.dll");
+                    EnsureDllExists(mfilemonUIDestinationPath, mfilemonUISourcePath, "mfilemonUI.dll");
                 }
                 // This throws ArgumentException for an empty or blank name; the catch below turns
                 // that into false.
@@ -473,12 +473,12 @@ namespace AzMailerInstaller.Windows
                     string printerName = matches[0].Groups[1].Value;
 
 
-                    var arguments0 = "printui.dll,PrintUIEntry /dl /n \"" + printerName.Replace("\"", "") + "\" ";
+                    var arguments = "printui.dll,PrintUIEntry /dl /n \"" + printerName.Replace("\"", "") + "\" ";
 
                     ProcessStartInfo startInfo = new ProcessStartInfo
                     {
                         FileName = "rundll32.exe",
-                        Arguments = arguments0,
+                        Arguments = arguments,
                         UseShellExecute = false,
                         RedirectStandardOutput = true,
                         RedirectStandardError = true,
@@ -575,13 +575,13 @@ namespace AzMailerInstaller.Windows
                     string printerPort = matches[1].Groups[1].Value;
                     string printerDriver = matches[2].Groups[1].Value;
 
-                    var Arguments = $@"printui.dll,PrintUIEntry /if /b ""{printerName.Replace("\"", "")}""  /r ""{printerPort.Replace("\"", "")}"" /m ""{printerDriver.Replace("\"", "")}""";
+                    var arguments = $@"printui.dll,PrintUIEntry /if /b ""{printerName.Replace("\"", "")}""  /r ""{printerPort.Replace("\"", "")}"" /m ""{printerDriver.Replace("\"", "")}""";
 
-                    Console.WriteLine("arguments: " + Arguments);
+                    Console.WriteLine("arguments: " + arguments);
                     ProcessStartInfo startInfo = new ProcessStartInfo
                     {
                         FileName = "rundll32.exe",
-                        Arguments = Arguments,
+                        Arguments = arguments,
                         UseShellExecute = false,
                         RedirectStandardOutput = true,
                         RedirectStandardError = true,
@@ -917,7 +917,7 @@ namespace AzMailerInstaller.Windows
                 var matches = Regex.Matches(input, pattern);
                 if (matches.Count >= 2)
                 {
-                    string ZipUrlpath = matches[0].Groups[1].Value.Trim(); ;
+                    string ZipUrlpath = matches[0].Groups[1].Value.Trim();
                     string DirectoryPath = matches[1].Groups[1].Value.Trim();
                     string uniqueDirectoryPath = Path.Combine(DirectoryPath, DateTime.Now.ToString("yyyyMMddHHmmss"));
                     if (!Directory.Exists(uniqueDirectoryPath))
